@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class GameTests
+{
+    readonly Dictionary<string, GameObject> s = Program.Build();
+
+    GameStateManager game => GameStateManager.Instance;
+    Rigidbody2D body => s["Player"].GetComponent<Rigidbody2D>();
+    bool Shown(string name) => s[name].activeInHierarchy;
+    float X(string name) => s[name].transform.position.x;
+    string TextOf(string name) => s[name].GetComponent<Text>().text;
+
+    [Fact]
+    public void StartClickedStartsARun()
+    {
+        Assert.True(Shown("MainMenu"));
+        Assert.Equal(RigidbodyType2D.Static, body.bodyType);
+        game.startGame();
+        Assert.False(Shown("MainMenu"));
+        Assert.True(GameStateManager.isPlaying);
+        Assert.Equal(RigidbodyType2D.Dynamic, body.bodyType);
+    }
+
+    [Fact]
+    public void EscapeTogglesTheMenuAndTheBodyFollowsIsPlaying()
+    {
+        Program.Play(1 / 60f, 0, KeyCode.Escape);
+        Assert.False(Shown("MainMenu"));
+        Assert.Equal(RigidbodyType2D.Static, body.bodyType);
+        game.startGame();
+        Program.Play(1 / 60f);
+        Program.Play(1 / 60f, 0, KeyCode.Escape);
+        Assert.True(Shown("MainMenu"));
+        Assert.Equal(RigidbodyType2D.Dynamic, body.bodyType);
+    }
+
+    [Fact]
+    public void ThrustAndAHeldJumpThatNeedsALandingAfterRelease()
+    {
+        game.startGame();
+        Program.Play(0.2f, 1, KeyCode.Space);
+        float rise = body.velocity.y;
+        Assert.True(rise > 0);
+        Program.Play(1 / 60f, 1);
+        Program.Play(0.2f, 1, KeyCode.Space);
+        Assert.Equal(rise, body.velocity.y);
+        Assert.Equal(4.3 * 25 / 60, body.velocity.x, 3);
+
+        Program.Hit(s["Player"], s["Ground0"]);
+        Program.Play(1, 0, KeyCode.Space);
+        Assert.InRange(body.velocity.y - rise, 9.9f, 10.4f);
+        Assert.Equal("rolling", s["Player"].GetComponent<SpriteRenderer>().sprite.name);
+        body.angularVelocity = -5;
+        Program.Play(1 / 60f);
+        Assert.Equal("spinning", s["Player"].GetComponent<SpriteRenderer>().sprite.name);
+    }
+
+    [Fact]
+    public void ScoreTextIsXRounded()
+    {
+        game.startGame();
+        s["Player"].transform.position = new Vector3(12.6f, 0);
+        Program.Play(1 / 60f);
+        Assert.Equal("13", TextOf("ScoreCounter"));
+    }
+
+    [Fact]
+    public void ScrollerMovesOnlyWhilePlaying()
+    {
+        Program.Play(1);
+        Assert.Equal(0, X("Scroller"));
+        game.startGame();
+        Program.Play(1);
+        Assert.Equal(5, X("Scroller"), 2);
+    }
+
+    [Fact]
+    public void CameraWidensAboveSpeedFive()
+    {
+        var cam = s["Camera"].GetComponent<Camera>();
+        game.startGame();
+        body.velocity = new Vector2(5, 0);
+        Program.Play(1 / 60f);
+        Assert.Equal(5, cam.orthographicSize);
+        body.velocity = new Vector2(10, 0);
+        Program.Play(1 / 60f);
+        Assert.Equal(13, cam.orthographicSize, 3);
+    }
+
+    [Fact]
+    public void SpawnerSpawnsAboutEveryTenUnitsIntoEnvAndTheTracker()
+    {
+        game.startGame();
+        Program.Play(9.9f);
+        var spawned = Program.Pieces().Where(g => g.name.EndsWith("(Clone)")).ToList();
+        var xs = spawned.Select(g => g.transform.position.x).ToList();
+        Assert.Equal(4, xs.Count);
+        Assert.InRange(xs[0], 30, 30.2f);
+        Assert.All(xs.Zip(xs.Skip(1)), pair => Assert.InRange(pair.Second - pair.First, 10, 10.2f));
+        var tracked = (List<GameObject>)typeof(ObjectTracker).GetField("children", BindingFlags.Instance | BindingFlags.NonPublic)
+            .GetValue(s["Env"].GetComponent<ObjectTracker>());
+        Assert.Equal(8, tracked.Count);
+    }
+
+    [Fact]
+    public void CleanUpSwitchesOffPiecesFifteenUnitsBehindTheKillWall()
+    {
+        s["Scroller"].transform.position = new Vector3(14.9f, 0);
+        Program.Play(2 / 60f);
+        Assert.True(Shown("Ground0"));
+        s["Scroller"].transform.position = new Vector3(15, 0);
+        Program.Play(2 / 60f);
+        Assert.False(Shown("Ground0"));
+        Assert.True(Shown("Ground1"));
+    }
+
+    [Theory]
+    [InlineData("Player", "Spike")]
+    [InlineData("KillWall", "Player")]
+    public void GameOverFromALethalHitAndFromTheKillWall(string target, string other)
+    {
+        game.startGame();
+        Program.Play(1, 1);
+        Program.Hit(s[target], s["Ground0"]);
+        Assert.True(GameStateManager.isPlaying);
+        Program.Hit(s[target], s[other]);
+        Assert.False(GameStateManager.isPlaying);
+        Assert.True(Shown("ScoreSubmitScreen"));
+        Assert.False(Shown("Env"));
+        Assert.Equal(0, X("Scroller"));
+        Assert.Equal(RigidbodyType2D.Static, body.bodyType);
+    }
+
+    [Fact]
+    public void ExitRaisesQuitting()
+    {
+        int quits = 0;
+        Action count = () => quits++;
+        Application.quitting += count;
+        game.exitGame();
+        Application.quitting -= count;
+        Assert.Equal(1, quits);
+    }
+}
