@@ -17,7 +17,8 @@ public static class Program
             Console.WriteLine("Application.quitting: the program ends.");
             Environment.Exit(0);
         };
-        var s = Build();
+        using var server = new HighscoreServer(8765);
+        var s = Build("http://127.0.0.1:8765/");
         var game = GameStateManager.Instance;
         Show("Scene loaded");
         game.startGame();
@@ -41,12 +42,18 @@ public static class Program
         Show("Escape pressed again");
         Hit(s["Player"], Spike());
         Show("The player hits a spawned Spike");
+        foreach (var name in new[] { "", "Anna<3", "Anna" })
+        {
+            s["PlayerName"].GetComponent<Text>().text = name;
+            game.buttonaction_highscorescreen();
+            Show($"Name '{name}', Submit clicked");
+        }
         Console.WriteLine("Exit clicked");
         game.exitGame();
     }
 
     // Builds the scene anew as an editor would hold it and plays its first frame; returns its objects by name.
-    public static Dictionary<string, GameObject> Build()
+    public static Dictionary<string, GameObject> Build(string highscoreserver)
     {
         Engine.NewScene();
         var s = new Dictionary<string, GameObject>();
@@ -101,7 +108,8 @@ public static class Program
         Set(managers.AddComponent<GameStateManager>(), "mainmenu", menu, "scoreScreen", scores, "cam", cam,
             "scoreSubmitscreen", submit, "env", env, "player", player, "playername", playername, "killwall", scroller.transform);
         Set(managers.AddComponent<Highscoresystem>(), "highscorer_name", Make("Names", scores).AddComponent<Text>(),
-            "highscorer_score", Make("Scores", scores).AddComponent<Text>(), "playername", playername, "scorecounter", scoretext);
+            "highscorer_score", Make("Scores", scores).AddComponent<Text>(), "playername", playername, "scorecounter", scoretext,
+            "highscoreserver", highscoreserver);
         Play(1 / 60f);
         return scene = s;
     }
@@ -140,10 +148,12 @@ public static class Program
         var body = scene["Player"].GetComponent<Rigidbody2D>();
         Vector2 p = body.transform.position;
         string On(string name) => scene[name].activeInHierarchy ? "up" : "off";
+        string List(string name) => scene[name].GetComponent<Text>().text.Replace("\n", " ");
         Console.WriteLine($"{step}:\n  menu {On("MainMenu")}, submit {On("ScoreSubmitScreen")}, scores {On("ScoreScreen")}, world {On("Env")}; "
             + $"player ({p.x:0.0}, {p.y:0.0}) {body.bodyType}, speed ({body.velocity.x:0.0}, {body.velocity.y:0.0}), "
             + $"sprite {scene["Player"].GetComponent<SpriteRenderer>().sprite?.name}, score {scene["ScoreCounter"].GetComponent<Text>().text}\n"
             + $"  camera size {scene["Camera"].GetComponent<Camera>().orthographicSize:0.0}, kill wall x {scene["Scroller"].transform.position.x:0.0}, "
-            + $"Env pieces on {Pieces().Count(g => g.activeSelf)} of {Pieces().Count}, spawned {Pieces().Count(g => g.name.EndsWith("(Clone)"))}");
+            + $"Env pieces on {Pieces().Count(g => g.activeSelf)} of {Pieces().Count}, spawned {Pieces().Count(g => g.name.EndsWith("(Clone)"))}, "
+            + $"list [{List("Names")}] [{List("Scores")}]");
     }
 }

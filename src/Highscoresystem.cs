@@ -8,6 +8,7 @@ public class Highscoresystem : MonoBehaviour
     [SerializeField] Text highscorer_score;
     [SerializeField] Text playername;
     [SerializeField] Text scorecounter;
+    [SerializeField] string highscoreserver = "https://highscore.example";
 
     private WebClient client;
 
@@ -43,7 +44,7 @@ public class Highscoresystem : MonoBehaviour
     /// </summary>
     public void getHighscores()
     {
-        var split = client.DownloadString("https://highscore.example/").Split('%');
+        var split = client.DownloadString(highscoreserver).Split('%');
 
         foreach (var s in split)
         {
@@ -79,7 +80,7 @@ public class Highscoresystem : MonoBehaviour
         using (var client = new WebClient())
         {
             client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-            client.UploadValues("https://highscore.example", "POST", data);
+            client.UploadValues(highscoreserver, "POST", data);
         }
     }
 }

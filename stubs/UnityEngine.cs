@@ -333,8 +333,6 @@ public static class Engine
     {
         objects.ToList().ForEach(Object.Destroy);
         coroutines.Clear();
-        Input.held.Clear();
-        Input.lastFrame.Clear();
     }
 
     // Awake once, Start once, then Update on the scripts of active objects; then moves Dynamic bodies.

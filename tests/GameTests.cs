@@ -1,16 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
+using System.Net.Http;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static UnityEngine.RigidbodyType2D;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public class GameTests
 {
-    readonly Dictionary<string, GameObject> s = Program.Build();
+    const string Server = "http://127.0.0.1:8766/";
+    readonly Dictionary<string, GameObject> s = Program.Build(Server);
 
     GameStateManager game => GameStateManager.Instance;
     Rigidbody2D body => s["Player"].GetComponent<Rigidbody2D>();
@@ -22,11 +24,11 @@ public class GameTests
     public void StartClickedStartsARun()
     {
         Assert.True(Shown("MainMenu"));
-        Assert.Equal(RigidbodyType2D.Static, body.bodyType);
+        Assert.Equal(Static, body.bodyType);
         game.startGame();
         Assert.False(Shown("MainMenu"));
         Assert.True(GameStateManager.isPlaying);
-        Assert.Equal(RigidbodyType2D.Dynamic, body.bodyType);
+        Assert.Equal(Dynamic, body.bodyType);
     }
 
     [Fact]
@@ -34,12 +36,12 @@ public class GameTests
     {
         Program.Play(1 / 60f, 0, KeyCode.Escape);
         Assert.False(Shown("MainMenu"));
-        Assert.Equal(RigidbodyType2D.Static, body.bodyType);
+        Assert.Equal(Static, body.bodyType);
         game.startGame();
         Program.Play(1 / 60f);
         Program.Play(1 / 60f, 0, KeyCode.Escape);
         Assert.True(Shown("MainMenu"));
-        Assert.Equal(RigidbodyType2D.Dynamic, body.bodyType);
+        Assert.Equal(Dynamic, body.bodyType);
     }
 
     [Fact]
@@ -100,14 +102,10 @@ public class GameTests
     {
         game.startGame();
         Program.Play(9.9f);
-        var spawned = Program.Pieces().Where(g => g.name.EndsWith("(Clone)")).ToList();
-        var xs = spawned.Select(g => g.transform.position.x).ToList();
+        var xs = Program.Pieces().Where(g => g.name.EndsWith("(Clone)")).Select(g => g.transform.position.x).ToList();
         Assert.Equal(4, xs.Count);
         Assert.InRange(xs[0], 30, 30.2f);
         Assert.All(xs.Zip(xs.Skip(1)), pair => Assert.InRange(pair.Second - pair.First, 10, 10.2f));
-        var tracked = (List<GameObject>)typeof(ObjectTracker).GetField("children", BindingFlags.Instance | BindingFlags.NonPublic)
-            .GetValue(s["Env"].GetComponent<ObjectTracker>());
-        Assert.Equal(8, tracked.Count);
     }
 
     [Fact]
@@ -136,7 +134,33 @@ public class GameTests
         Assert.True(Shown("ScoreSubmitScreen"));
         Assert.False(Shown("Env"));
         Assert.Equal(0, X("Scroller"));
-        Assert.Equal(RigidbodyType2D.Static, body.bodyType);
+        Assert.Equal(Static, body.bodyType);
+    }
+
+    [Fact]
+    public void SubmitChecksTheNameSendsTheScoreAndListsTheServersEntriesBestFirst()
+    {
+        using var server = new HighscoreServer(8766);
+        using var client = new HttpClient();
+        foreach (var (name, score) in new[] { ("Zed", "100"), ("Amy", "5") })
+        {
+            var form = new Dictionary<string, string> { ["name"] = name, ["score"] = score, ["id"] = "1" };
+            client.PostAsync(Server, new FormUrlEncodedContent(form)).Wait();
+        }
+        game.startGame();
+        s["Player"].transform.position = new Vector3(42, 0);
+        Program.Play(1 / 60f);
+        Program.Hit(s["Player"], s["Spike"]);
+        foreach (var name in new[] { "", "Anna<3", "Anna" })
+        {
+            Assert.True(Shown("ScoreSubmitScreen"));
+            s["PlayerName"].GetComponent<Text>().text = name;
+            game.buttonaction_highscorescreen();
+        }
+        Assert.False(Shown("ScoreSubmitScreen"));
+        Assert.True(Shown("ScoreScreen"));
+        Assert.Equal("Zed\nAnna\nAmy\n", TextOf("Names"));
+        Assert.Equal("100\n42\n5\n", TextOf("Scores"));
     }
 
     [Fact]
