@@ -8,17 +8,17 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    static Dictionary<string, GameObject> scene;
+    static Dictionary<string, GameObject> s;
 
     public static void Main()
     {
         Application.quitting += () =>
         {
-            Console.WriteLine("Application.quitting: the program ends.");
+            Console.WriteLine("Exit clicked: Application.quitting, the program ends.");
             Environment.Exit(0);
         };
         using var server = new HighscoreServer(8765);
-        var s = Build("http://127.0.0.1:8765/");
+        Build("http://127.0.0.1:8765/");
         var game = GameStateManager.Instance;
         Show("Scene loaded");
         game.startGame();
@@ -42,13 +42,24 @@ public static class Program
         Show("Escape pressed again");
         Hit(s["Player"], Spike());
         Show("The player hits a spawned Spike");
-        foreach (var name in new[] { "", "Anna<3", "Anna" })
+        void Submit(string name)
         {
             s["PlayerName"].GetComponent<Text>().text = name;
             game.buttonaction_highscorescreen();
             Show($"Name '{name}', Submit clicked");
         }
-        Console.WriteLine("Exit clicked");
+        Submit("");
+        Submit("Anna<3");
+        Submit("Anna");
+        game.buttonaction_restart();
+        Show("Restart clicked");
+        while (s["Scroller"].transform.position.x < s["Player"].transform.position.x)
+        {
+            Play(1 / 60f);
+        }
+        Hit(s["KillWall"], s["Player"]);
+        Show("The kill wall catches the player");
+        Submit("Ben");
         game.exitGame();
     }
 
@@ -56,13 +67,13 @@ public static class Program
     public static Dictionary<string, GameObject> Build(string highscoreserver)
     {
         Engine.NewScene();
-        var s = new Dictionary<string, GameObject>();
+        var scene = new Dictionary<string, GameObject>();
         GameObject Make(string name, GameObject parent = null, string tag = "Untagged", float x = 0, float y = 0)
         {
             var g = new GameObject(name) { tag = tag };
             g.transform.parent = parent?.transform;
             g.transform.position = new Vector3(x, y);
-            return s[name] = g;
+            return scene[name] = g;
         }
         GameObject Piece(string name, GameObject parent, string tag, float x)
         {
@@ -72,6 +83,7 @@ public static class Program
             return g;
         }
 
+        var managers = Make("Managers");
         var player = Make("Player", tag: "Player", x: 6, y: -1.5f);
         var body = player.AddComponent<Rigidbody2D>();
         body.bodyType = RigidbodyType2D.Static;
@@ -104,14 +116,13 @@ public static class Program
         scores.SetActive(false);
         var scoretext = Make("ScoreCounter").AddComponent<Text>();
         Set(scoretext.gameObject.AddComponent<Scoremanager>(), "scoretext", scoretext, "player", player.transform);
-        var managers = Make("Managers");
         Set(managers.AddComponent<GameStateManager>(), "mainmenu", menu, "scoreScreen", scores, "cam", cam,
             "scoreSubmitscreen", submit, "env", env, "player", player, "playername", playername, "killwall", scroller.transform);
         Set(managers.AddComponent<Highscoresystem>(), "highscorer_name", Make("Names", scores).AddComponent<Text>(),
             "highscorer_score", Make("Scores", scores).AddComponent<Text>(), "playername", playername, "scorecounter", scoretext,
             "highscoreserver", highscoreserver);
         Play(1 / 60f);
-        return scene = s;
+        return s = scene;
     }
 
     // Sets serialized fields, given as name and value pairs, as the engine's scene loader does.
@@ -139,20 +150,20 @@ public static class Program
     public static void Hit(GameObject target, GameObject other) =>
         target.SendMessage("OnCollisionEnter2D", new Collision2D(other.GetComponent<Collider2D>()));
 
-    public static List<GameObject> Pieces() => Engine.objects.Where(g => g.transform.parent == scene["Env"].transform).ToList();
+    public static List<GameObject> Pieces() => Engine.objects.Where(g => g.transform.parent == s["Env"].transform).ToList();
 
     static GameObject Spike() => Pieces().FirstOrDefault(p => p.tag == "Lethal" && p.activeSelf);
 
     static void Show(string step)
     {
-        var body = scene["Player"].GetComponent<Rigidbody2D>();
+        var body = s["Player"].GetComponent<Rigidbody2D>();
         Vector2 p = body.transform.position;
-        string On(string name) => scene[name].activeInHierarchy ? "up" : "off";
-        string List(string name) => scene[name].GetComponent<Text>().text.Replace("\n", " ");
+        string On(string name) => s[name].activeInHierarchy ? "up" : "off";
+        string List(string name) => s[name].GetComponent<Text>().text.Replace("\n", " ");
         Console.WriteLine($"{step}:\n  menu {On("MainMenu")}, submit {On("ScoreSubmitScreen")}, scores {On("ScoreScreen")}, world {On("Env")}; "
             + $"player ({p.x:0.0}, {p.y:0.0}) {body.bodyType}, speed ({body.velocity.x:0.0}, {body.velocity.y:0.0}), "
-            + $"sprite {scene["Player"].GetComponent<SpriteRenderer>().sprite?.name}, score {scene["ScoreCounter"].GetComponent<Text>().text}\n"
-            + $"  camera size {scene["Camera"].GetComponent<Camera>().orthographicSize:0.0}, kill wall x {scene["Scroller"].transform.position.x:0.0}, "
+            + $"sprite {s["Player"].GetComponent<SpriteRenderer>().sprite?.name}, score {List("ScoreCounter")}\n"
+            + $"  camera size {s["Camera"].GetComponent<Camera>().orthographicSize:0.0}, kill wall x {s["Scroller"].transform.position.x:0.0}, "
             + $"Env pieces on {Pieces().Count(g => g.activeSelf)} of {Pieces().Count}, spawned {Pieces().Count(g => g.name.EndsWith("(Clone)"))}, "
             + $"list [{List("Names")}] [{List("Scores")}]");
     }

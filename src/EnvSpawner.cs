@@ -41,9 +41,8 @@ public class EnvSpawner : MonoBehaviour
         Vector2 spawnpoint = new Vector2(transform.position.x, Mathf.Sin(Time.time) * sinmultiplier);
 
         GameObject go = objects[randobj];
-        // The prefab reference goes into the tracker, not the instance that Instantiate returns.
-        envholder.GetComponent<ObjectTracker>().addchild(go);
-        Instantiate(go, spawnpoint, Quaternion.identity, envholder.transform);
+        GameObject instance = Instantiate(go, spawnpoint, Quaternion.identity, envholder.transform);
+        envholder.GetComponent<ObjectTracker>().addchild(instance);
         // Resetting here holds spawns about 10 units apart.
         latestSpawnPoint = transform.position;
 

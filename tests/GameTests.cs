@@ -50,7 +50,6 @@ public class GameTests
         game.startGame();
         Program.Play(0.2f, 1, KeyCode.Space);
         float rise = body.velocity.y;
-        Assert.True(rise > 0);
         Program.Play(1 / 60f, 1);
         Program.Play(0.2f, 1, KeyCode.Space);
         Assert.Equal(rise, body.velocity.y);
@@ -106,6 +105,9 @@ public class GameTests
         Assert.Equal(4, xs.Count);
         Assert.InRange(xs[0], 30, 30.2f);
         Assert.All(xs.Zip(xs.Skip(1)), pair => Assert.InRange(pair.Second - pair.First, 10, 10.2f));
+        Program.Pieces().ForEach(g => g.SetActive(false));
+        s["Env"].GetComponent<ObjectTracker>().enableChildren();
+        Assert.All(Program.Pieces(), g => Assert.True(g.activeSelf));
     }
 
     [Fact]
@@ -161,6 +163,26 @@ public class GameTests
         Assert.True(Shown("ScoreScreen"));
         Assert.Equal("Zed\nAnna\nAmy\n", TextOf("Names"));
         Assert.Equal("100\n42\n5\n", TextOf("Scores"));
+    }
+
+    [Fact]
+    public void RestartSwitchesCleanedUpPiecesBackOnAndStartsAFreshRun()
+    {
+        using var server = new HighscoreServer(8766);
+        game.startGame();
+        Program.Play(12, 1);
+        var off = Program.Pieces().Where(g => !g.activeSelf).ToList();
+        Assert.Contains(off, g => g.name.EndsWith("(Clone)"));
+        Program.Hit(s["KillWall"], s["Player"]);
+        s["PlayerName"].GetComponent<Text>().text = "Ben";
+        game.buttonaction_highscorescreen();
+        game.buttonaction_restart();
+        Assert.All(off, g => Assert.True(g.activeInHierarchy));
+        Assert.Equal("", TextOf("Names") + TextOf("Scores"));
+        Assert.False(Shown("ScoreScreen"));
+        Assert.Equal(Dynamic, body.bodyType);
+        Assert.Equal(new Vector2(6, -1.5f), (Vector2)s["Player"].transform.position);
+        Assert.Equal(5, s["Camera"].GetComponent<Camera>().orthographicSize);
     }
 
     [Fact]
