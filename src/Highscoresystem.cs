@@ -48,19 +48,17 @@ public class Highscoresystem : MonoBehaviour
 
         foreach (var s in split)
         {
-            string str = s.ToString();
-
             // An empty entry stops the whole loop, so any entries after it are dropped.
-            if (str == "")
+            if (s == "")
             {
                 return;
             }
 
-            string[] data = str.Split(';');
+            string[] data = s.Split(';');
             // An entry without a ';' makes data[1] throw.
-            highscorer_name.text += data[0].ToString();
+            highscorer_name.text += data[0];
             highscorer_name.text += "\n";
-            highscorer_score.text += data[1].ToString();
+            highscorer_score.text += data[1];
             highscorer_score.text += "\n";
         }
     }

@@ -18,7 +18,7 @@ public class Scoremanager : MonoBehaviour
             return;
         }
 
-        score = (Mathf.Round (player.position.x));
+        score = Mathf.Round(player.position.x);
         scoretext.text = score.ToString();
     }
 }
