@@ -95,7 +95,7 @@ public static class Program
         Set(scroller.AddComponent<SidescrollController>(), "scrollspeed", 5f);
         var killwall = Make("KillWall", scroller);
         killwall.AddComponent<Collider2D>();
-        killwall.AddComponent<GamoeOverObject>();
+        killwall.AddComponent<GameOverObject>();
         var cam = Make("Camera", scroller);
         cam.AddComponent<Camera>();
         Set(cam.AddComponent<followpla>(), "playerRigidbody", body);

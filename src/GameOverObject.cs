@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class GamoeOverObject : MonoBehaviour
+public class GameOverObject : MonoBehaviour
 {
     /// <summary>
     /// Ends the run when an object tagged Player collides with this one.
