@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -130,7 +129,7 @@ public static class Program
     {
         for (int i = 0; i < fields.Length; i += 2)
         {
-            script.GetType().GetField((string)fields[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            script.GetType().GetField((string)fields[i], Engine.Flags)
                 .SetValue(script, fields[i + 1]);
         }
     }

@@ -325,7 +325,7 @@ public class WaitForSecondsRealtime
 // The engine's side for the host: a new scene, and one frame at a time.
 public static class Engine
 {
-    internal const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+    public const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     public static readonly List<GameObject> objects = new();
     internal static readonly List<IEnumerator> coroutines = new();
 
